@@ -76,7 +76,7 @@ class ConsoleApp {
       Console.Write("Checking " + aName);
       // A key holding a named value is opened writable so DeleteValue can run; a whole key is
       // opened read-only because DeleteSubKeyTree acts on the root, not on this handle.
-      var lKey = aRootKey.OpenSubKey(aName, aValue != "");
+      using var lKey = aRootKey.OpenSubKey(aName, aValue != "");
       if (lKey != null) {
          Console.WriteLine(" Removed");
          if (aValue == "")

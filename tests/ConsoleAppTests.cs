@@ -30,6 +30,10 @@ public class ConsoleAppTests {
 
       var lOutput = Run();
 
+      // The key is closed as soon as its value is gone, so the removal is saved at once.
+      var lSaved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal),
+         @".mono/registry/CurrentUser/software/cleaner/values.xml");
+      Assert.DoesNotContain(@"name=""Chrome""", File.ReadAllText(lSaved));
       Assert.Null(Registry.ClassesRoot.OpenSubKey("Chrome.Project"));
       Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Wow6432Node\Chrome\Cleaner"));
       Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Oxygene\Cleaner"));
