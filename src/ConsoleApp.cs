@@ -49,7 +49,7 @@ class ConsoleApp {
       // Names containing "Chrome" are repeated with "Oxygene" swapped in unless the entry has a
       // non-empty noox attribute.
       if ((lName.IndexOf("Chrome") >= 0) && (aEntry.GetAttribute("noox") == "")) {
-         lName = lName.Replace("Chrome", "Oxygene");;
+         lName = lName.Replace("Chrome", "Oxygene");
          DoKeys(lRoot, lPrefix + @"Wow6432Node\" + lName, lValue, aEntry.GetAttribute("replace") != "");
          DoKeys(lRoot, lPrefix + lName, lValue, aEntry.GetAttribute("replace") != "");
       }
