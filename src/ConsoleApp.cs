@@ -96,11 +96,3 @@ class ConsoleApp {
 #endregion
 
 #endregion
-
-#region Implementation
-
-#endregion
-
-#region Utility Code
-
-#endregion
